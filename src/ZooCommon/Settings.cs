@@ -1,6 +1,5 @@
 #pragma warning disable CS1591
 
-using Rhino.Runtime;
 using System;
 using System.Net;
 using System.Net.Http;
