@@ -16,7 +16,7 @@ namespace Security.Tests
 
     static ZooLicenseData Data(DateTime? expires = null) => new ZooLicenseData
     {
-      ProductLicense = "LIC-1", SerialNumber = "SN-1", LicenseTitle = "Commercial", LicenseCount = 2, DateAdded = Now, DateToExpire = expires
+      ProductLicense = "LIC-1", SerialNumber = "SN-1", LicenseTitle = "Commercial", LicenseCount = 1, DateAdded = Now, DateToExpire = expires
     };
 
     static ZooLicenseHeader Header() => new ZooLicenseHeader
@@ -135,7 +135,7 @@ namespace Security.Tests
       other.LicenseTitle = "COMMERCIAL";
       other.ProductLicense = "LIC-2";
       Assert.True(Data().Equals(other));
-      other.LicenseCount = 3;
+      other.LicenseCount = 2;
       Assert.False(Data().Equals(other));
       Assert.False(Data().Equals("SN-1"));
 
