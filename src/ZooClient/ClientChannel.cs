@@ -14,9 +14,11 @@ namespace ZooClient
   public class ClientChannel : IDisposable
   {
     /// <summary>
-    /// The Zoo server listens on this port, at net.tcp://host:port/ZooServer.
+    /// The Zoo server listens on this port, at AddressFormat with its host name and the port.
     /// </summary>
     public const int ZooServerPort = 8099;
+
+    public const string AddressFormat = "net.tcp://{0}:{1}/ZooServer";
 
     static readonly TimeSpan Timeout = TimeSpan.FromSeconds(5);
 
@@ -34,7 +36,7 @@ namespace ZooClient
           ReceiveTimeout = Timeout,
           CloseTimeout = Timeout
         };
-        m_factory = new ChannelFactory<IZooClientService>(binding, new EndpointAddress(string.Format("net.tcp://{0}:{1}/ZooServer", hostName, ZooServerPort)));
+        m_factory = new ChannelFactory<IZooClientService>(binding, new EndpointAddress(string.Format(AddressFormat, hostName, ZooServerPort)));
         m_channel = m_factory.CreateChannel();
       }
       catch (Exception exception) when (IsCommunicationFailure(exception))

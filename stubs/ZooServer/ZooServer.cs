@@ -13,8 +13,6 @@ namespace ZooServer
   [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
   public class ZooService : IZooClientService
   {
-    public const string Address = "net.tcp://localhost:{0}/ZooServer";
-
     public string Echo(string message) => message;
 
     public ZooLicense LoanOutLicense(ZooLicenseUser user, Guid productId, int productBuildType, string productTitle) => null;
@@ -35,16 +33,16 @@ namespace ZooServer
     public static ServiceHost Open()
     {
       ServiceHost host = new ServiceHost(new ZooService());
-      host.AddServiceEndpoint(typeof(IZooClientService), new NetTcpBinding(SecurityMode.None), string.Format(Address, ClientChannel.ZooServerPort));
+      host.AddServiceEndpoint(typeof(IZooClientService), new NetTcpBinding(SecurityMode.None), string.Format(ClientChannel.AddressFormat, "localhost", ClientChannel.ZooServerPort));
       host.Open();
       return host;
     }
 
     static void Main()
     {
-      using (Open())
+      using (ServiceHost host = Open())
       {
-        Console.WriteLine("Zoo server listening at " + string.Format(Address, ClientChannel.ZooServerPort));
+        Console.WriteLine("Zoo server listening at " + host.Description.Endpoints[0].Address);
         Thread.Sleep(Timeout.Infinite);
       }
     }
