@@ -26,6 +26,7 @@ namespace ZooClientExample
         DialogResult result = form.ShowDialog();
         Console.WriteLine("Dialog result: " + result);
         Console.WriteLine("ZooServerName: " + form.ZooServerName);
+        Console.WriteLine("ZooHostName: " + form.ZooHostName);
         Console.WriteLine("AutoDetect: " + form.AutoDetect);
         Console.WriteLine("ChangeLicensing: " + form.ChangeLicensing);
       }

@@ -263,11 +263,12 @@ namespace ZooClient
         }
       }
 
+      ClientChannel clientChannel = null;
       try
       {
         // A fresh channel is made per test. Only ClientChannelException is caught, so other
         // exceptions leave this handler.
-        ClientChannel clientChannel = new ClientChannel();
+        clientChannel = new ClientChannel();
         clientChannel.Create(strHost);
 
         string strEcho = clientChannel.Echo(strHost);
@@ -288,6 +289,7 @@ namespace ZooClient
             this.ZooServerName = strServer;
           }
 
+          this.ZooHostName = strHost;
           this.m_bTested = true;
 
           waitCursor.Default();
@@ -330,6 +332,13 @@ namespace ZooClient
 
         string strErrorMessage = exception.Message;
         ZooClientUtilities.MessageBoxWarning(this, strErrorMessage);
+      }
+      finally
+      {
+        if (null != clientChannel)
+        {
+          clientChannel.Dispose();
+        }
       }
 
       return;

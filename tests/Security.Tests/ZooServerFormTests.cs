@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -90,6 +91,7 @@ namespace Security.Tests
 
         Assert.Equal(DialogResult.OK, result);
         Assert.Equal("localhost", m_form.ZooServerName);
+        Assert.Equal(Dns.GetHostEntry("localhost").HostName, m_form.ZooHostName);
         Assert.False(m_form.AutoDetect);
         Assert.False(m_form.ChangeLicensing);
       }
