@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
+using Security.WinTrust;
 
 namespace ValidateDigitalSignature
 {
@@ -29,6 +30,11 @@ namespace ValidateDigitalSignature
             Org.BouncyCastle.X509.X509Certificate cert = null;
             try
             {
+                // The signature must match the file's contents; whether its signer is trusted is
+                // decided below against the embedded root, which Windows need not know.
+                var trust = WinTrust.VerifyEmbeddedSignature(filename);
+                if (WinVerifyTrustResult.Success != trust && WinVerifyTrustResult.ErrorUntrustedRoot != trust && WinVerifyTrustResult.ErrorChaining != trust)
+                    return ValidateDigitalSignatureReturnCodes.NotSigned;
                 byte[] bytes = new System.Security.Cryptography.X509Certificates.X509Certificate2(filename).RawData;
                 cert = parser.ReadCertificate(bytes);
             }
@@ -102,6 +108,7 @@ namespace ValidateDigitalSignature
             if (null == reg)
                 return null;
             byte[] bytes = (byte[])reg.GetValue(url);
+            reg.Close();
             if (null == bytes)
                 return null;
 
@@ -121,6 +128,7 @@ namespace ValidateDigitalSignature
             if (null == reg)
                 return;
             reg.SetValue(url, crl.GetEncoded(), RegistryValueKind.Binary);
+            reg.Close();
         }
 
         static X509Crl GetCrl(string url)
@@ -143,16 +151,18 @@ namespace ValidateDigitalSignature
                     File.WriteAllBytes(tmp, bytes);
                 }
                 var p = new X509CrlParser();
-                var sr = new StreamReader(tmp);
-                crl = p.ReadCrl(sr.BaseStream);
-                sr.Close();
-                File.Delete(tmp);
+                using (var sr = new StreamReader(tmp))
+                    crl = p.ReadCrl(sr.BaseStream);
                 SetCachedCrl(url, crl);
                 return crl;
             }
             catch (Exception)
             {
                 return null;
+            }
+            finally
+            {
+                File.Delete(tmp);
             }
         }
         #endregion

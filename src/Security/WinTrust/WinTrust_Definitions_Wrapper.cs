@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
@@ -92,4 +94,69 @@ namespace Security.WinTrust
     ErrorInvalidName = 0x800B0114
   }
   #endregion XPLAT
+
+  #region Windows
+
+  /// <summary>
+  /// WINTRUST_FILE_INFO: the file whose embedded signature WinVerifyTrust checks.
+  /// </summary>
+  [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+  internal class WinTrustFileInfo
+  {
+    public uint StructSize = (uint)Marshal.SizeOf(typeof(WinTrustFileInfo));
+    public string FilePath;
+    public IntPtr FileHandle = IntPtr.Zero;
+    public IntPtr KnownSubject = IntPtr.Zero;
+  }
+
+  /// <summary>
+  /// WINTRUST_DATA for one file, with no user interface and no revocation checks.
+  /// </summary>
+  [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+  internal class WinTrustData
+  {
+    public uint StructSize = (uint)Marshal.SizeOf(typeof(WinTrustData));
+    public IntPtr PolicyCallbackData = IntPtr.Zero;
+    public IntPtr SIPClientData = IntPtr.Zero;
+    public WinTrustDataUIChoice UIChoice = WinTrustDataUIChoice.None;
+    public WinTrustDataRevocationChecks RevocationChecks = WinTrustDataRevocationChecks.None;
+    public WinTrustDataChoice UnionChoice = WinTrustDataChoice.File;
+    public IntPtr FileInfo;
+    public WinTrustDataStateAction StateAction = WinTrustDataStateAction.Ignore;
+    public IntPtr StateData = IntPtr.Zero;
+    public string URLReference = null;
+    public uint ProvFlags = 0;
+    public WinTrustDataUIContext UIContext = WinTrustDataUIContext.Execute;
+  }
+
+  internal static class WinTrust
+  {
+    /// <summary>
+    /// WINTRUST_ACTION_GENERIC_VERIFY_V2, the Authenticode policy.
+    /// </summary>
+    static readonly Guid GenericVerifyV2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+
+    [DllImport("wintrust.dll", ExactSpelling = true)]
+    static extern WinVerifyTrustResult WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid actionId, WinTrustData data);
+
+    /// <summary>
+    /// Checks the file's embedded Authenticode signature against the file's contents.
+    /// </summary>
+    public static WinVerifyTrustResult VerifyEmbeddedSignature(string filename)
+    {
+      IntPtr file_info = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WinTrustFileInfo)));
+      Marshal.StructureToPtr(new WinTrustFileInfo { FilePath = filename }, file_info, false);
+      try
+      {
+        return WinVerifyTrust(IntPtr.Zero, GenericVerifyV2, new WinTrustData { FileInfo = file_info });
+      }
+      finally
+      {
+        Marshal.DestroyStructure(file_info, typeof(WinTrustFileInfo));
+        Marshal.FreeHGlobal(file_info);
+      }
+    }
+  }
+
+  #endregion Windows
 }
