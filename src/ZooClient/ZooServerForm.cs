@@ -203,15 +203,15 @@ namespace ZooClient
       strText = strText.Trim();
       if (!string.IsNullOrEmpty(strText) || this.AutoDetect)
       {
-        bOk = true;
+        bTest = true;
         if (this.m_bTested)
         {
-          bTest = true;
+          bOk = true;
         }
       }
 
-      this.buttonTest.Enabled = bOk;
-      this.buttonOk.Enabled = bTest;
+      this.buttonTest.Enabled = bTest;
+      this.buttonOk.Enabled = bOk;
 
       return;
     }
