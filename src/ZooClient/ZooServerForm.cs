@@ -363,7 +363,7 @@ namespace ZooClient
 
     private void ZooServerForm_KeyPress(object sender, KeyPressEventArgs e)
     {
-      if (e.KeyChar == (char)27) // Escape
+      if (e.KeyChar == (char)Keys.Escape)
       {
         this.Close();
       }
