@@ -214,10 +214,7 @@ namespace ZooCommon
         /// </summary>
         public override int GetHashCode()
         {
-            int rc = ProductLicense.GetHashCode();
-            int d = LicenseCount.GetHashCode();
-            rc = rc ^ d;
-            return rc;
+            return ProductLicense.GetHashCode() ^ LicenseCount.GetHashCode();
         }
         public override string ToString()
         {
@@ -343,10 +340,7 @@ namespace ZooCommon
         /// </summary>
         public override int GetHashCode()
         {
-            int a = LicenseId.GetHashCode();
-            int c = LicenseInstance.GetHashCode();
-            a = a ^ c;
-            return a;
+            return LicenseId.GetHashCode() ^ LicenseInstance.GetHashCode();
         }
 
         public override string ToString()
