@@ -730,7 +730,7 @@ namespace ZooCommon
         private static void CenterWindow(IntPtr hChildWnd)
         {
             System.Drawing.Rectangle recChild = new System.Drawing.Rectangle(0, 0, 0, 0);
-            bool success = GetWindowRect(hChildWnd, ref recChild);
+            GetWindowRect(hChildWnd, ref recChild);
 
             // Width and Height hold the right and bottom edges, so the left and top are subtracted
             // to get the size. For left 100, top 50, right 500, bottom 350, this gives width 400
@@ -741,7 +741,7 @@ namespace ZooCommon
             System.Drawing.Rectangle recParent = new System.Drawing.Rectangle(0, 0, 0, 0);
             // m_owner and its Owner are non-null here, because Show checks Owner before assigning
             // m_owner and Initialize hooks only when m_owner is set.
-            success = GetWindowRect(m_owner.Owner.Handle, ref recParent);
+            GetWindowRect(m_owner.Owner.Handle, ref recParent);
 
             // Find the center point and convert to screen coordinates.
             System.Drawing.Point ptCenterParent = new System.Drawing.Point(0, 0);
